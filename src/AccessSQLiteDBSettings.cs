@@ -95,6 +95,9 @@ namespace Torritix.Remediation.SQLite
 
         private void SetupForAccessingEncryptedDB()
         {
+            // SQLite3 Multiple Ciphers stands in for the SQLite Encryption Extension.
+            SQLitePCL.Batteries_V2.Init();
+            SQLitePCL.raw.FreezeProvider();
             // The value is stored under a key that ends in the current process id, so it applies
             // only to this process. It has to be set before the in-memory connection below is
             // opened.
