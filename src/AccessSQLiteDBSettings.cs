@@ -50,7 +50,8 @@ namespace Torritix.Remediation.SQLite
         public SQLiteConnectionString GetConnectionString()
         {
             // get the key and store in _connectionString (IMP)
-            InitializeConnectionStringWithPassword();
+            if (!InitializeConnectionStringWithPassword())
+                throw new InvalidOperationException($"No key could be created or loaded for {_dbFilePath}.");
             return _connectionString;
         }
 
@@ -73,8 +74,7 @@ namespace Torritix.Remediation.SQLite
             else
                 _key = _keyManager.LoadKey(_dbFilePath, SecurityContext);
 
-            // When no key is returned, _connectionString keeps its previous value, or null on the
-            // first call. GetConnectionString ignores this result.
+            // When no key is returned, GetConnectionString throws.
             if (_key != null)
             {
                 _connectionString = CreateConnectionString(_dbFilePath, _key);
