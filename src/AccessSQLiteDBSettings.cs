@@ -6,7 +6,6 @@ using Torritix.Remediation.DBKeyManagement.KeyManagement.KeyProtection;
 using Torritix.Remediation.DBKeyManagement.KeyManagement.KeyStorage;
 using Microsoft.Data.Sqlite;
 using System;
-using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
 using SQLite;
@@ -25,7 +24,7 @@ namespace Torritix.Remediation.SQLite
         private IKeyManager _keyManager;
         private IKey _key;
         private readonly ISecurityContext SecurityContext;
-        private global::SQLite.SQLiteConnectionString _connectionString;
+        private SQLiteConnectionString _connectionString;
 
         public AccessSQLiteDBSettings(string dbPath, string dbName, int keyLengthInBytes)
         {
