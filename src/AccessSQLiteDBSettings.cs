@@ -87,9 +87,7 @@ namespace Torritix.Remediation.SQLite
         {
             // The key bytes become the connection's encryption key. The true flag stores DateTime
             // values as ticks.
-            var options = new SQLiteConnectionString(dbLocation, true, key.Bytes.Data);
-
-            return options;
+            return new SQLiteConnectionString(dbLocation, true, key.Bytes.Data);
         }
 
         private void SetupForAccessingEncryptedDB()
